@@ -213,7 +213,7 @@ public class AdsManager : SingletonMB<AdsManager>
 		HZIncentivizedAd.Fetch();
 	}
 
-	public bool ShowRewardedVideo(int _Reward)
+	public bool ShowRewardedVideo(int _Reward = 0)
 	{
 		if (isRewardedVideoAvailable)
 		{

@@ -147,7 +147,7 @@ public class ChallengeView : MonoBehaviour
 
     public void CompleteHalf()
     {
-
+        SingletonMB<ProgressionManager>.Instance.CompleteHalfChallenge(m_ChallengeID);
     }
 
     public void Skip()

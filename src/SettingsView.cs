@@ -45,7 +45,7 @@ public class SettingsView : SingletonMB<SettingsView>
 
     public void OnCreditsButton()
     {
-        SingletonMB<SoundManager>.Instance.ToggleSound();
+        SingletonMB<SoundManager>.Instance.PlayButtonSound();
         m_CreditsPopup.Show();
     }
 

@@ -77,6 +77,9 @@ public class SoundManager : SingletonMB<SoundManager>
 
     public void PlayMusic(AudioClip clip)
     {
+        m_MusicSource.loop = true;
+        m_MusicSource.clip = clip;
+        m_MusicSource.Play();
     }
 
     public void StopMusic(AudioClip _StopSound)

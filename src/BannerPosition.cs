@@ -1,0 +1,6 @@
+public enum BannerPosition
+{
+    Default,
+    Bottom,
+    Top
+}
