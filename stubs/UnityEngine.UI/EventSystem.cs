@@ -26,15 +26,15 @@ namespace UnityEngine.EventSystems
 
         /// <summary>
         /// What a tap on the button does, when it is active and enabled, interactable and its canvas's raycaster enabled:
-        /// the finger touches its position for the next frame, the EventSystem selects it and its onClick runs. Returns whether it was pressed.
+        /// the EventSystem selects it, the finger touches its position for the next frame and its onClick runs as the finger lifts.
+        /// Returns whether it was pressed.
         /// </summary>
         public static bool Press(Button button)
         {
             GraphicRaycaster raycaster = button == null ? null : button.GetComponentInParent<GraphicRaycaster>();
             if (button == null || !button.isActiveAndEnabled || !button.interactable || (raycaster != null && !raycaster.enabled)) return false;
-            Input.Tap(button.transform.position);
             if (current != null) { current.m_Selected = button.gameObject; current.m_PressFrame = Time.frameCount + 1; }
-            button.onClick.Invoke();
+            Input.Tap(button.transform.position, button.onClick.Invoke);
             return true;
         }
     }

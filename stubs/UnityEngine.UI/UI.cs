@@ -49,12 +49,19 @@ namespace UnityEngine.UI
     public class ScrollRect : MonoBehaviour
     {
         public RectTransform content;
+        public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+
+        public class ScrollRectEvent : UnityEngine.Events.UnityEvent<Vector2> { }
 
         float Hidden { get { return content == null ? 0 : Mathf.Max(0, content.rect.height - ((transform as RectTransform)?.rect.height ?? 0)); } }
         public float verticalNormalizedPosition
         {
             get { return Hidden > 0 ? 1 - content.anchoredPosition.y / Hidden : 1; }
-            set { if (content != null) content.anchoredPosition = new Vector2(content.anchoredPosition.x, (1 - value) * Hidden); }
+            set
+            {
+                if (content != null) content.anchoredPosition = new Vector2(content.anchoredPosition.x, (1 - value) * Hidden);
+                onValueChanged.Invoke(new Vector2(0, value));
+            }
         }
     }
 }

@@ -23,6 +23,16 @@ namespace UnityEngine
             foreach (GameObject go in s_Objects.ToArray()) if (go.activeInHierarchy) Wake(go);
         }
 
+        /// <summary>Takes a built object out of the scene: it becomes an asset that Instantiate copies, as a prefab is.</summary>
+        public static GameObject Prefab(GameObject root)
+        {
+            foreach (GameObject go in Tree(root)) s_Objects.Remove(go);
+            return root;
+        }
+
+        /// <summary>The scene's root objects, in creation order.</summary>
+        public static IEnumerable<GameObject> Roots { get { return s_Objects.Where(g => g.transform.parent == null).ToArray(); } }
+
         /// <summary>Runs one frame of the given length: fixed steps with physics, Update, coroutines, LateUpdate, then the destroys.</summary>
         public static void Frame(float seconds)
         {

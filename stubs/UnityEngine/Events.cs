@@ -4,6 +4,7 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
 
     public class UnityEvent
     {
@@ -13,5 +14,14 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction call) { m_Listeners.Remove(call); }
         public void RemoveAllListeners() { m_Listeners.Clear(); }
         public void Invoke() { foreach (UnityAction call in m_Listeners.ToArray()) call(); }
+    }
+
+    public class UnityEvent<T0>
+    {
+        List<UnityAction<T0>> m_Listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) { m_Listeners.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { m_Listeners.Remove(call); }
+        public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in m_Listeners.ToArray()) call(arg0); }
     }
 }

@@ -115,11 +115,11 @@ namespace UnityEngine
             Collect(transform, includeInactive, result);
             return result.ToArray();
         }
+        // The object it is called on is always searched; its children only when active, unless includeInactive.
         static void Collect<T>(Transform t, bool includeInactive, List<T> result)
         {
-            if (!includeInactive && !t.gameObject.activeInHierarchy) return;
             result.AddRange(t.gameObject.GetComponents<T>());
-            foreach (Transform child in t.m_Children.ToArray()) Collect(child, includeInactive, result);
+            foreach (Transform child in t.m_Children.ToArray()) if (includeInactive || child.gameObject.activeSelf) Collect(child, includeInactive, result);
         }
     }
 

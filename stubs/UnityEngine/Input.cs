@@ -21,6 +21,7 @@ namespace UnityEngine
     {
         static Touch? s_Touch;
         static bool s_LiftAfterFrame;
+        static Action s_OnLift;
         static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
 
         public static bool multiTouchEnabled { get; set; } = true;
@@ -40,8 +41,8 @@ namespace UnityEngine
             Vector2 last = s_Touch.HasValue ? s_Touch.Value.position : position;
             s_Touch = new Touch { position = position, deltaPosition = position - last, phase = s_Touch.HasValue ? TouchPhase.Moved : TouchPhase.Began };
         }
-        /// <summary>Touches the point for one frame, then lifts.</summary>
-        public static void Tap(Vector2 position) { SetTouch(position); s_LiftAfterFrame = true; }
+        /// <summary>Touches the point for one frame, then lifts; onLift runs as the finger lifts.</summary>
+        public static void Tap(Vector2 position, Action onLift = null) { SetTouch(position); s_LiftAfterFrame = true; s_OnLift = onLift; }
         public static void Release() { s_Touch = null; }
         /// <summary>Presses a key for one frame.</summary>
         public static void PressKey(KeyCode key) { s_KeysDown.Add(key); }
@@ -49,10 +50,15 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             s_KeysDown.Clear();
-            if (s_LiftAfterFrame) { s_Touch = null; s_LiftAfterFrame = false; }
+            if (s_LiftAfterFrame)
+            {
+                Action lift = s_OnLift;
+                s_Touch = null; s_LiftAfterFrame = false; s_OnLift = null;
+                lift?.Invoke();
+            }
             else if (s_Touch.HasValue) { Touch t = s_Touch.Value; t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; s_Touch = t; }
         }
-        internal static void Clear() { s_Touch = null; s_LiftAfterFrame = false; s_KeysDown.Clear(); }
+        internal static void Clear() { s_Touch = null; s_LiftAfterFrame = false; s_OnLift = null; s_KeysDown.Clear(); }
     }
 
     public static class Screen
