@@ -183,10 +183,11 @@ public static partial class GameScene
         mm.m_PlayButton = Btn("PlayButton", mm.transform, mm.PlayGame, K.Label_Play).gameObject;
         Add<PlayButtonView>(mm.m_PlayButton);
 
-        NotificationView nv = UI<NotificationView>("Notifications", safe);
+        // Notifications slide in from beyond the right edge: the hidden x, -5, is just off screen.
+        NotificationView nv = At(UI<NotificationView>("Notifications", safe), Screen.width / 2 + 5, 0);
         GameNotification Note(string name, float y)
         {
-            GameNotification n = At(UI<GameNotification>(name, nv.transform), 500, y);
+            GameNotification n = At(UI<GameNotification>(name, nv.transform), -500, y);
             n.m_ObjectiveText = Label(name + "Text", n.transform);
             return n;
         }

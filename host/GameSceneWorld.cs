@@ -90,7 +90,7 @@ public static partial class GameScene
         player.m_BlinkCurve = new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.5f, 0), new Keyframe(1, 1));
         player.m_WastedClip = Clip("Wasted", 1.5f);
 
-        GameObject camGo = Go("MainCamera", null, new Vector3(0, 2, -10));
+        GameObject camGo = Go("MainCamera", null, new Vector3(0, 0, -10));
         camGo.tag = "MainCamera";
         Transform cam = camGo.transform;
         Add<Camera>(camGo).orthographicSize = 5;

@@ -100,7 +100,7 @@ public static class Program
         GameManager gm = GameManager.Instance;
         s.AppendLine("mode: " + gm.currentMode + ", score: " + Serializer.Get(gm, "m_Score"));
         foreach (Text t in All<Text>().Where(t => !string.IsNullOrEmpty(t.text))) s.AppendLine("  " + t.gameObject.name + ": " + t.text.Replace("\n", " / "));
-        s.AppendLine("buttons: " + string.Join(", ", All<Button>().Where(b => b.interactable).Select(b => b.gameObject.name)));
+        s.AppendLine("buttons: " + string.Join(", ", All<Button>().Where(b => b.interactable).Select(b => b.GetComponent<SkinView>()?.m_DataName ?? b.gameObject.name)));
         return s.ToString();
     }
 

@@ -300,7 +300,7 @@ public class IapManager : SingletonMB<IapManager>, IStoreListener
 
     void ParseCurrencyCode(string currencyCode)
     {
-        currencyRegion = new CultureInfo("en-US");
+        currencyRegion = Array.Find(CultureInfo.GetCultures(CultureTypes.SpecificCultures), c => new RegionInfo(c.Name).ISOCurrencySymbol == currencyCode) ?? new CultureInfo("en-US");
     }
 
     public static bool CompareProductId(string productId, string referenceId)

@@ -296,7 +296,7 @@ public class SkinManager : SingletonMB<SkinManager>
         SaveManager.Instance.UnlockSkin(unlockedSkinData.Name, false);
 
         // Setup popup
-        m_GachaPopup.SetData(unlockedSkinData, elligibleSkins, steps, index);
+        m_GachaPopup.SetData(unlockedSkinData, m_NoRoll ? null : elligibleSkins, steps, index);
 
         // Show (or queue) gacha popup on screen if necessary
         if (!queuePopup)

@@ -26,7 +26,7 @@ public abstract class GameTest : IDisposable
         HZIncentivizedAd.noFill = HZIncentivizedAd.incomplete = false;
         Social.refuseSignIn = false;
         GameManager.alwaysGetSaveMe = GameManager.disablePhases = false;
-        Player.isInvinsible = false;
+        SROptions.Current.isInvisible = false;
         Launch();
     }
 

@@ -9,7 +9,10 @@ namespace Heyzap
 
         public static void Start(string publisherId, int options)
         {
+            // A new start of the SDK, as at each launch: nothing is loaded or on screen yet.
             started = true;
+            HZIncentivizedAd.loaded = false;
+            HZBannerAd.shownAt = null;
             Console.WriteLine("[Ads] started for publisher " + publisherId);
         }
 
@@ -30,7 +33,7 @@ namespace Heyzap
     {
         public delegate void AdDisplayListener(string state, string tag);
         static AdDisplayListener listener;
-        static bool loaded;
+        internal static bool loaded;
 
         /// <summary>Set by a test: the network has no video to give, so none is available.</summary>
         public static bool noFill;
@@ -81,7 +84,7 @@ namespace Heyzap
         static AdDisplayListener listener;
 
         /// <summary>Where the banner is on screen ("top", "bottom"), null when none is.</summary>
-        public static string shownAt { get; private set; }
+        public static string shownAt { get; internal set; }
 
         public static void SetDisplayListener(AdDisplayListener l) { listener = l; }
 

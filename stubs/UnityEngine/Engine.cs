@@ -128,16 +128,15 @@ namespace UnityEngine
             foreach (GameObject go in Tree(root).ToArray()) if (go.activeInHierarchy) Wake(go);
         }
 
-        internal static void Deactivating(GameObject root)
+        /// <summary>Makes the change that deactivates the tree, then stops its scripts: OnDisable sees it inactive, as in Unity.</summary>
+        internal static void Deactivate(GameObject root, Action change)
         {
-            foreach (GameObject go in Tree(root).ToArray())
+            MonoBehaviour[] live = Tree(root).Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<MonoBehaviour>()).ToArray();
+            change();
+            foreach (MonoBehaviour mb in live)
             {
-                if (!go.activeInHierarchy) continue;
-                foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-                {
-                    mb.StopAllCoroutines();
-                    if (mb.enabled && mb.m_Awoken) Invoke(mb, "OnDisable");
-                }
+                mb.StopAllCoroutines();
+                if (mb.enabled && mb.m_Awoken) Invoke(mb, "OnDisable");
             }
         }
 
@@ -167,7 +166,7 @@ namespace UnityEngine
         {
             if (obj is GameObject go)
             {
-                if (go.activeInHierarchy) Deactivating(go);
+                if (go.activeInHierarchy) Deactivate(go, () => go.m_ActiveSelf = false);
                 foreach (GameObject g in Tree(go).Reverse().ToArray())
                 {
                     foreach (Component c in g.m_Components.ToArray()) Dispose(c);

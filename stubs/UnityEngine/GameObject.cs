@@ -39,7 +39,7 @@ namespace UnityEngine
         {
             if (value == m_ActiveSelf) return;
             bool was = activeInHierarchy;
-            if (was && !value) Engine.Deactivating(this);
+            if (was && !value) Engine.Deactivate(this, () => m_ActiveSelf = false);
             m_ActiveSelf = value;
             if (!was && activeInHierarchy) Engine.Activated(this);
         }

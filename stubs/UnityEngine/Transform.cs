@@ -32,10 +32,14 @@ namespace UnityEngine
         {
             Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
             bool wasActive = gameObject.activeInHierarchy;
-            if (wasActive && p != null && !p.gameObject.activeInHierarchy) Engine.Deactivating(gameObject);
-            m_Parent?.m_Children.Remove(this);
-            m_Parent = p;
-            p?.m_Children.Add(this);
+            Action move = () =>
+            {
+                m_Parent?.m_Children.Remove(this);
+                m_Parent = p;
+                p?.m_Children.Add(this);
+            };
+            if (wasActive && p != null && !p.gameObject.activeInHierarchy) Engine.Deactivate(gameObject, move);
+            else move();
             if (worldPositionStays)
             {
                 position = pos; rotation = rot;
