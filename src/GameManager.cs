@@ -162,6 +162,8 @@ public class GameManager : SingletonMB<GameManager>
                 break;
         }
 
+        // The music plays at half volume while a run is over.
+        SoundManager.Instance.HalfMusicVolume(mode == GameMode.DEAD || mode == GameMode.SAVEME || mode == GameMode.HIGHSCORES);
         if (onGameModeChanged != null) onGameModeChanged(mode);
     }
 
