@@ -154,8 +154,8 @@ public class SettingsView : SingletonMB<SettingsView>
 
     void RefreshIapButtons(bool forceHideNoAds = false)
     {
-        // The restore button is always hidden here.
-        m_RestorePurchaseBtn.SetActive(false);
+        // Restore is offered, as no-ads is, until no-ads is bought.
+        m_RestorePurchaseBtn.SetActive(!SingletonMB<AdsManager>.Instance.hasBoughtNoAds && !forceHideNoAds);
         m_NoAdsButton.SetActive(!SingletonMB<AdsManager>.Instance.hasBoughtNoAds);
         if (forceHideNoAds)
             m_NoAdsButton.SetActive(false);

@@ -192,8 +192,8 @@ public class ShopView : SingletonMB<ShopView>
 
     public void RefreshButtons()
     {
-        // A pull is offered only while some skin is still locked and gems cover the price.
-        bool shopOk = GetUnlockCount() < m_Skins.Count && GameManager.Instance.currencyCount >= GameManager.Instance.m_GatchaPrice;
+        // A pull is offered only while some gacha skin is still locked and gems cover the price.
+        bool shopOk = SkinManager.Instance.GetGachaLockedSkinCount() > 0 && GameManager.Instance.currencyCount >= GameManager.Instance.m_GatchaPrice;
 
         m_GatchaButton.interactable = shopOk;
         // The badge shares the button's disabled colour so both dim together.
