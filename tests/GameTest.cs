@@ -25,6 +25,7 @@ public abstract class GameTest : IDisposable
         UnityPurchasing.owned.Clear();
         HZIncentivizedAd.noFill = HZIncentivizedAd.incomplete = false;
         Social.refuseSignIn = false;
+        UnityEngine.Random.InitState(1);
         GameManager.alwaysGetSaveMe = GameManager.disablePhases = false;
         SROptions.Current.isInvisible = false;
         Launch();

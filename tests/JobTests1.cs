@@ -140,7 +140,10 @@ public class JobTests1 : GameTest
         Do("click BackButton", "wait 1");
         PlayRun(20);
         Do("click MissionsButton", "wait 1");
-        Assert.Matches("Count: (COMPLETED!|[1-9])", Screen);
+        ProgressionManager pm = ProgressionManager.Instance;
+        // A run always moves these; which three come up depends on the day.
+        if (pm.GetTodayChallenges(pm.GetTodayChallengeID()).Any(c => new[] { "Play", "KillEnemies", "KillEnemiesOneRun", "Highscore" }.Contains(c.name)))
+            Assert.Matches("Count: (COMPLETED!|[1-9])", Screen);
         if (Screen.Contains("SkipButton")) Do("click SkipButton");
         MatchCollection done = Regex.Matches(Screen, @"Count: COMPLETED!\n  RewardAmount: (\d+)");
         int gems = Gems, reward = done.Sum(m => int.Parse(m.Groups[1].Value));
