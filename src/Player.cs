@@ -343,8 +343,8 @@ public class Player : SingletonMB<Player>
 
     public void Kill()
     {
-        // Guards against a second collision in the same run starting the death sequence again, and
-        // the invisible cheat keeps the ball alive.
+        // Guards against a second collision in the same run starting the death sequence again.
+        // The invisible cheat keeps the ball alive.
         if(m_IsDead || isInvinsible)
             return;
 
