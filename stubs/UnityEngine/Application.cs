@@ -16,14 +16,10 @@ namespace UnityEngine
         ChineseTraditional, Unknown
     }
 
-    public enum RuntimePlatform { LinuxPlayer = 13, Android = 11, IPhonePlayer = 8 }
-
     public static class Application
     {
         public static string productName = "Swarm";
         public static string identifier = "com.example.swarm";
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
         public static event Action quitting;
 
         /// <summary>The machine's language, unless the GAME_LANGUAGE setting names a SystemLanguage.</summary>
@@ -73,7 +69,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void LogWarning(object message) { Console.WriteLine(message); }
         public static void LogError(object message) { Console.Error.WriteLine(message); }
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
@@ -93,7 +88,6 @@ namespace UnityEngine
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
         public static void DeleteAll() { Values.Clear(); }
         public static void SetInt(string key, int value) { Values[key] = JsonSerializer.SerializeToElement(value); }
         public static void SetFloat(string key, float value) { Values[key] = JsonSerializer.SerializeToElement(value); }

@@ -204,7 +204,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float fixedTime { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float timeScale = 1f;

@@ -158,7 +158,6 @@ namespace UnityEngine
         {
             foreach (Coroutine co in m_Coroutines.ToArray()) if (!co.m_Done && co.Ready()) co.Step(this);
         }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }

@@ -9,7 +9,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;
@@ -32,8 +31,6 @@ namespace UnityEngine
             return s_Touch.Value;
         }
         public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
-        public static Vector3 mousePosition { get { return s_Touch.HasValue ? (Vector3)s_Touch.Value.position : Vector3.zero; } }
-        public static bool GetMouseButton(int button) { return button == 0 && s_Touch.HasValue; }
 
         /// <summary>Puts the finger down at the screen point, or moves it there; held until Release.</summary>
         public static void SetTouch(Vector2 position)
@@ -65,7 +62,6 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1080;
         public static int height { get; private set; } = 1920;
-        public static float dpi { get { return 420; } }
         public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
         public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
     }
@@ -74,7 +70,6 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        public Color backgroundColor = Color.black;
         public RenderTexture targetTexture;
 
         public static Camera main
@@ -85,7 +80,6 @@ namespace UnityEngine
             }
         }
 
-        public float aspect { get { return (float)Screen.width / Screen.height; } }
         int PixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
         int PixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
 
@@ -95,12 +89,6 @@ namespace UnityEngine
             return transform.position + transform.rotation * new Vector3((v.x * 2 - 1) * w, (v.y * 2 - 1) * h, v.z);
         }
         public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(new Vector3(p.x / PixelWidth, p.y / PixelHeight, p.z)); }
-        public Vector3 WorldToScreenPoint(Vector3 p)
-        {
-            Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-            float h = orthographicSize, w = h * PixelWidth / PixelHeight;
-            return new Vector3((l.x / w + 1) / 2 * PixelWidth, (l.y / h + 1) / 2 * PixelHeight, l.z);
-        }
 
         /// <summary>There is no renderer: a render into a target texture leaves it blank.</summary>
         public void Render() { }

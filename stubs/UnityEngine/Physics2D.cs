@@ -6,18 +6,12 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float angularVelocity;
         public float gravityScale;
-        public bool isKinematic;
         public bool simulated = true;
-        public RigidbodyType2D bodyType;
         public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
-        public void MovePosition(Vector2 p) { position = p; }
     }
 
     public class Collider2D : Behaviour
@@ -60,7 +54,6 @@ namespace UnityEngine
         public Collider2D otherCollider { get; internal set; }
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
-        public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public struct LayerMask

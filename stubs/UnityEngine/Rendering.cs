@@ -112,7 +112,6 @@ namespace UnityEngine
         }
 
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void Apply() { }
 
         /// <summary>Copies the rectangle of RenderTexture.active to (x, y): nothing is ever drawn, so it reads opaque black.</summary>

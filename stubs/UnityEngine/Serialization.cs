@@ -215,13 +215,5 @@ namespace UnityEngine
             Fill(v, obj);
             return obj;
         }
-
-        public static string ToJson(object obj)
-        {
-            var values = new Dictionary<string, object>();
-            foreach (FieldInfo f in Serializer.Fields(obj.GetType()))
-                if (Serializer.IsSerialized(f) && !typeof(Object).IsAssignableFrom(f.FieldType)) values[f.Name] = f.GetValue(obj);
-            return JsonSerializer.Serialize(values, new JsonSerializerOptions { IncludeFields = true });
-        }
     }
 }

@@ -22,8 +22,6 @@ namespace UnityEngine
         }
 
         public Transform parent { get { return m_Parent; } set { SetParent(value); } }
-        public int childCount { get { return m_Children.Count; } }
-        public Transform GetChild(int index) { return m_Children[index]; }
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
         public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
 
@@ -57,7 +55,6 @@ namespace UnityEngine
             m_Parent.m_Children.Insert(Mathf.Clamp(index, 0, m_Parent.m_Children.Count), this);
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
         public Transform Find(string n)
         {
             foreach (Transform c in m_Children) if (c.name == n || c.gameObject.name == n) return c;
@@ -91,7 +88,6 @@ namespace UnityEngine
             return new Vector3(l.x / s.x, l.y / s.y, l.z / s.z);
         }
 
-        public void Translate(Vector3 t) { localPosition += localRotation * t; }
         public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
@@ -134,12 +130,6 @@ namespace UnityEngine
         {
             get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
             set { Vector2 d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
-        }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin)); corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax)); corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
         }
     }
 }
