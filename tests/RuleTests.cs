@@ -572,4 +572,31 @@ public class RuleTests : GameTest
         Assert.True(Pm.CanClaimChallenges());
         Assert.Equal(0, Gems);
     }
+
+    // Missions: complete half adds half a row's objective, up to the objective.
+    [Fact]
+    public void Missions_CompleteHalfAddsHalfTheObjectiveUpToIt()
+    {
+        foreach (ChallengeData c in Today)
+        {
+            c.ResetOnLaunch = false;
+            c.Levels[0].Objective = 5;
+        }
+        Do("wait 1", "click MissionsButton", "wait 1", "click CompleteHalfButton#2");
+        Assert.Equal(2, Sm.GetChallengeProgression(1));
+        Assert.Contains("Count: 2/5", Screen);
+        Do("click CompleteHalfButton#2", "click CompleteHalfButton#2");
+        Assert.Equal(5, Sm.GetChallengeProgression(1));
+    }
+
+    // Sound: a single clip plays as looping music.
+    [Fact]
+    public void Sound_OneClipPlaysAsLoopingMusic()
+    {
+        AudioClip clip = AudioClip.Create("Theme", 44100, 1, 44100, false);
+        SoundManager.Instance.PlayMusic(clip);
+        Do("wait 2");
+        AudioSource music = SoundManager.Instance.m_MusicSource;
+        Assert.True(music.clip == clip && music.loop && music.isPlaying);
+    }
 }
