@@ -131,8 +131,8 @@ public static partial class GameScene
         av.m_Selection = UI<Image>("Selection", av.m_HeaderRect).rectTransform;
         av.SlidingPanel = Rect("Panels", t);
         av.SlidingPanel.sizeDelta = new Vector2(1000, 1400);
-        av.m_InProgressRect = Scroll("InProgress", av.SlidingPanel);
-        av.m_CompletedRect = At(Scroll("Completed", av.SlidingPanel), 1000, 0);
+        av.m_InProgressRect = List("InProgress", av.SlidingPanel);
+        av.m_CompletedRect = At(List("Completed", av.SlidingPanel), 1000, 0);
         av.ContentTransform = av.m_InProgressRect.content;
         av.CompletedTransform = av.m_CompletedRect.content;
         av.CompletedPanel = (RectTransform)av.m_CompletedRect.transform;
@@ -338,6 +338,15 @@ public static partial class GameScene
         return s;
     }
 
+    /// <summary>A list as tall as the achievements' panel, whose layout stacks its items from the top, as in Unity.</summary>
+    static ScrollRect List(string name, Transform parent)
+    {
+        ScrollRect s = Scroll(name, parent);
+        ((RectTransform)s.transform).sizeDelta = s.content.sizeDelta = new Vector2(1000, 1400);
+        s.content.gameObject.AddComponent<VerticalLayoutGroup>();
+        return s;
+    }
+
     static SkinView Tile(string name, Transform parent, string skin = null)
     {
         Button b = Button(name, parent);
@@ -385,6 +394,7 @@ public static partial class GameScene
     {
         AchievementItemView a = UI<AchievementItemView>("AchievementItem", null);
         Transform t = a.transform;
+        ((RectTransform)t).sizeDelta = new Vector2(1000, 55);
         a.m_ObjectiveText = Label("Objective", t);
         a.m_FillImage = Bar(t).GetComponent<Image>();
         a.m_CompletionText = Label("Progress", t);

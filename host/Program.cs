@@ -25,18 +25,22 @@ public static class Program
         GameScene.Load();
         Run(FrameTime);
         string line;
-        while (!s_Quit && (line = input.ReadLine()) != null)
-        {
-            line = line.Trim();
-            if (line.Length == 0 || line.StartsWith("#")) continue;
-            Console.WriteLine("> " + line);
-            try { Execute(line); }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is MissingMemberException)
-            {
-                Console.WriteLine("? " + e.Message);
-            }
-        }
+        while (!s_Quit && (line = input.ReadLine()) != null) Command(line);
         return 0;
+    }
+
+    /// <summary>Echoes and runs one typed line; an exception is printed as Unity's console shows it, and the next line goes on.</summary>
+    public static void Command(string line)
+    {
+        line = line.Trim();
+        if (line.Length == 0 || line.StartsWith("#")) return;
+        Console.WriteLine("> " + line);
+        try { Execute(line); }
+        catch (Exception e)
+        {
+            if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+            Console.WriteLine(e.GetType().Name + ": " + e.Message + Environment.NewLine + e.StackTrace);
+        }
     }
 
     /// <summary>Runs frames of 1/60 s for the given seconds.</summary>
@@ -58,6 +62,8 @@ public static class Program
             case "click": Click(w[1]); Run(FrameTime); break;
             case "debug": Debug(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null); Run(FrameTime); break;
             case "screen": Console.Write(Screen()); break;
+            case "pause": Engine.SendToAll("OnApplicationFocus", false); Engine.SendToAll("OnApplicationPause", true); break;
+            case "resume": Engine.SendToAll("OnApplicationPause", false); Engine.SendToAll("OnApplicationFocus", true); break;
             case "quit": Application.Quit(); break;
             default: throw new ArgumentException("unknown command: " + w[0]);
         }

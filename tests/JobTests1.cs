@@ -169,9 +169,13 @@ public class JobTests1 : GameTest
         int second = RunSeconds();
         Assert.True(second >= first + 6);
         int gems = Gems;
+        Assert.Contains("Objective: Play for 10 seconds", Screen);
         Do("click ClaimButton");
         Assert.True(Gems >= gems + 10);
         Assert.DoesNotContain("ClaimButton", Screen);
+        Assert.DoesNotContain("Objective: Play for 10 seconds", Screen);
+        Do("click PopupButton0", "click CompletedTab", "wait 1");
+        Assert.Contains("Objective: Play for 10 seconds\n  Progress: 10/10", Screen);
     }
 
     // Job 8: the XP of five claimed levels takes the player to level 3, with the level-up notice and the bronze milestone ball.
@@ -249,7 +253,12 @@ public class JobTests1 : GameTest
         Assert.Contains("PopupText: The purchase failed.", Screen);
         Do("click PopupButton0", "click CreditsButton");
         Assert.Contains("PopupText: Game design / Programming / Art / Sound", Screen);
-        Do("click PopupButton0", "click BackButton", "wait 1");
+        Do("click PopupButton0", "click FacebookButton", "pause", "resume", "wait 1");
+        Assert.Contains("[Browser] opened fb://", Output.ToString());
+        Assert.DoesNotContain("[Browser] opened https://www.facebook.com", Output.ToString());
+        Do("click FacebookButton", "wait 1");
+        Assert.Contains("[Browser] opened https://www.facebook.com", Output.ToString());
+        Do("click BackButton", "wait 1");
         Assert.Equal(GameMode.MAIN_MENU, Mode);
         Restart();
         Do("wait 1", "click SettingsButton", "wait 1");

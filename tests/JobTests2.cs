@@ -244,6 +244,8 @@ public class JobTests2 : GameTest
         Assert.Single(Buttons().Except(start));
         Do("debug UnlockAllGachaSkins", "click BackButton", "wait 1", "click ShopButton", "wait 1");
         Assert.Equal(start.Length + 13, Buttons().Length);
+        Program.Command("debug UnlockSecretSkin");
+        Assert.Contains("DivideByZeroException: Attempted to divide by zero.\n   at SkinManager.RollGacha", Output.ToString().Replace("\r", ""));
         Do("debug DeleteSave");
         Launch();
         Do("wait 1", "click ShopButton", "wait 1");
@@ -354,9 +356,9 @@ public class JobTests2 : GameTest
         string connect = "[Tenjin] connect, key TENJIN_API_KEY";
         Assert.Equal(1, Count(Output.ToString(), connect));
         Assert.Contains("[Promo] cross promotion requested", Output.ToString());
-        Engine.SendToAll("OnApplicationPause", true);
+        Do("pause");
         Assert.Equal(1, Count(Output.ToString(), connect));
-        Engine.SendToAll("OnApplicationPause", false);
+        Do("resume");
         Assert.Equal(2, Count(Output.ToString(), connect));
         UnityPurchasing.answerPaid = true;
         Do("click StoreButton", "click BuyGemsButton(Clone)");

@@ -45,6 +45,23 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : MonoBehaviour { }
 
+    /// <summary>Stacks the active children from the top of this rect down, each under the last, as Unity's layout rebuild does each frame.</summary>
+    public class VerticalLayoutGroup : MonoBehaviour
+    {
+        public float spacing;
+
+        void LateUpdate()
+        {
+            float y = ((RectTransform)transform).rect.yMax;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf || !(child is RectTransform r)) continue;
+                r.anchoredPosition = new Vector2(0, y - r.rect.yMax);
+                y -= r.rect.height + spacing;
+            }
+        }
+    }
+
     /// <summary>Scrolls by moving content within this (the viewport): 1 shows the top, 0 the bottom.</summary>
     public class ScrollRect : MonoBehaviour
     {

@@ -54,8 +54,8 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Live()) if (!mb.m_StartCalled) { mb.m_StartCalled = true; Invoke(mb, "Start"); }
             Broadcast("Update");
             foreach (MonoBehaviour mb in Live()) mb.RunCoroutines();
-            Broadcast("LateUpdate");
             Input.EndFrame();
+            Broadcast("LateUpdate");
             FlushDestroys();
         }
 
