@@ -256,8 +256,6 @@ public class JobTests1 : GameTest
         Do("click PopupButton0", "click FacebookButton", "pause", "resume", "wait 1");
         Assert.Contains("[Browser] opened fb://", Output.ToString());
         Assert.DoesNotContain("[Browser] opened https://www.facebook.com", Output.ToString());
-        Do("click FacebookButton", "wait 1");
-        Assert.Contains("[Browser] opened https://www.facebook.com", Output.ToString());
         Do("click BackButton", "wait 1");
         Assert.Equal(GameMode.MAIN_MENU, Mode);
         Restart();

@@ -48,8 +48,6 @@ namespace UnityEngine.UI
     /// <summary>Stacks the active children from the top of this rect down, each under the last, as Unity's layout rebuild does each frame.</summary>
     public class VerticalLayoutGroup : MonoBehaviour
     {
-        public float spacing;
-
         void LateUpdate()
         {
             float y = ((RectTransform)transform).rect.yMax;
@@ -57,7 +55,7 @@ namespace UnityEngine.UI
             {
                 if (!child.gameObject.activeSelf || !(child is RectTransform r)) continue;
                 r.anchoredPosition = new Vector2(0, y - r.rect.yMax);
-                y -= r.rect.height + spacing;
+                y -= r.rect.height;
             }
         }
     }
