@@ -47,7 +47,7 @@ public class GachaPopup : Popup
 
         // Looked up once and cached; the glow is the first Image under the gacha slot.
         if (m_Glow == null)
-            m_Glow = popupView.gachaSlotTransform.GetComponentInChildren<Image>();
+            m_Glow = popupView.gachaSlotTransform.GetComponentInChildren<Image>(true);
     }
 
     public override void OnShow(PopupView popupView)

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.IO;
 
 /// <summary>
@@ -27,7 +28,7 @@ public class Paparazzi : MonoBehaviour
             // capturing.
             if (!int.TryParse(line[0], out res)) continue;
             _resolutions[i, 0] = res;
-            if (!int.TryParse(line[1], out res)) continue;
+            if (line.Length < 2 || !int.TryParse(line[1], out res)) continue;
             _resolutions[i, 1] = res;
         }
     }
@@ -36,11 +37,11 @@ public class Paparazzi : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.C))
         {
-            TakeScreenshot();
+            StartCoroutine(TakeScreenshot());
         }
     }
 
-    private void TakeScreenshot()
+    private IEnumerator TakeScreenshot()
     {
         float timeScale = Time.timeScale;
         // Freezes gameplay so every capture shows the same moment; the previous scale is restored
@@ -56,10 +57,14 @@ public class Paparazzi : MonoBehaviour
 
             // set the desired resolution
             Screen.SetResolution(width, height, false);
-            
+            // The new size applies from the next frame, so the capture waits for it.
+            yield return null;
+
             // Files are named by resolution, so a later capture at the same size overwrites the
             // earlier one.
             Application.CaptureScreenshot(string.Format("{0}x{1}.png", width, height));
+            // The capture is taken at the end of this frame, before the next size is set.
+            yield return null;
         }
 
         Time.timeScale = timeScale;

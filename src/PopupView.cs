@@ -49,7 +49,7 @@ public class PopupView : SingletonMB<PopupView>
 
 		// Hides the panel at startup unless configured to stay visible.
 		SingletonMB<PopupView>.SetActive(!m_HideOnStart);
-		m_GachaTexture = m_GachaSlot.GetComponentInChildren<RawImage>();
+		m_GachaTexture = m_GachaSlot.GetComponentInChildren<RawImage>(true);
 	}
 
 	private void Start ()

@@ -260,7 +260,7 @@ public class JobTests2 : GameTest
     {
         try
         {
-            Do("key C");
+            Do("key C", "wait 0.5");
             foreach (string line in File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "resolutions.csv")))
             {
                 int[] wh = line.Split(',').Select(int.Parse).ToArray();

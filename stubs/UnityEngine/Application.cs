@@ -57,12 +57,20 @@ namespace UnityEngine
 
         public static void OpenURL(string url) { Console.WriteLine("[Browser] opened " + url); }
 
-        /// <summary>There is no renderer: the screenshot is a blank PNG at the current screen size.</summary>
-        public static void CaptureScreenshot(string filename)
+        static readonly List<string> s_Screenshots = new List<string>();
+
+        /// <summary>There is no renderer: the screenshot is a blank PNG at the screen's size, written once the frame is rendered.</summary>
+        public static void CaptureScreenshot(string filename) { s_Screenshots.Add(filename); }
+
+        internal static void EndFrame()
         {
-            string path = Path.Combine(persistentDataPath, filename);
-            File.WriteAllBytes(path, Png.Encode(Screen.width, Screen.height, new byte[Screen.width * Screen.height * 4]));
-            Console.WriteLine("[Screenshot] wrote " + path + " (" + Screen.width + "x" + Screen.height + ")");
+            foreach (string filename in s_Screenshots)
+            {
+                string path = Path.Combine(persistentDataPath, filename);
+                File.WriteAllBytes(path, Png.Encode(Screen.width, Screen.height, new byte[Screen.width * Screen.height * 4]));
+                Console.WriteLine("[Screenshot] wrote " + path + " (" + Screen.width + "x" + Screen.height + ")");
+            }
+            s_Screenshots.Clear();
         }
     }
 

@@ -36,6 +36,7 @@ namespace UnityEngine
         /// <summary>Runs one frame of the given length: fixed steps with physics, Update, coroutines, LateUpdate, then the destroys.</summary>
         public static void Frame(float seconds)
         {
+            Screen.ApplyResolution();
             Time.unscaledDeltaTime = seconds;
             Time.unscaledTime += seconds;
             Time.frameCount++;
@@ -56,6 +57,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Live()) mb.RunCoroutines();
             Input.EndFrame();
             Broadcast("LateUpdate");
+            Application.EndFrame();
             FlushDestroys();
         }
 
@@ -67,6 +69,7 @@ namespace UnityEngine
             s_ToDestroy.Clear();
             Physics2D.s_Contacts.Clear();
             Time.Reset();
+            Screen.ApplyResolution();
             s_FixedAccumulator = 0;
             Input.Clear();
         }

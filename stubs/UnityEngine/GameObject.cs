@@ -115,11 +115,12 @@ namespace UnityEngine
             Collect(transform, includeInactive, result);
             return result.ToArray();
         }
-        // The object it is called on is always searched; its children only when active, unless includeInactive.
+        // As in Unity, only objects active in the hierarchy are searched, the one it is called on too, unless includeInactive.
         static void Collect<T>(Transform t, bool includeInactive, List<T> result)
         {
+            if (!includeInactive && !t.gameObject.activeInHierarchy) return;
             result.AddRange(t.gameObject.GetComponents<T>());
-            foreach (Transform child in t.m_Children.ToArray()) if (includeInactive || child.gameObject.activeSelf) Collect(child, includeInactive, result);
+            foreach (Transform child in t.m_Children.ToArray()) Collect(child, includeInactive, result);
         }
     }
 
@@ -169,11 +170,14 @@ namespace UnityEngine
         internal bool m_Done;
         object m_Wait;
         float m_Until;
+        int m_Frame = -1;
 
         internal Coroutine(IEnumerator routine) { m_Stack.Push(routine); }
 
         internal bool Ready()
         {
+            // A yield goes on no sooner than the next frame, also from a coroutine started in this frame's Update.
+            if (m_Frame == Time.frameCount) return false;
             if (m_Wait is WaitForSeconds) return Time.time >= m_Until;
             if (m_Wait is WaitForSecondsRealtime) return Time.unscaledTime >= m_Until;
             if (m_Wait is Coroutine c) return c.m_Done;
@@ -183,6 +187,7 @@ namespace UnityEngine
         internal void Step(MonoBehaviour owner)
         {
             m_Wait = null;
+            m_Frame = Time.frameCount;
             while (m_Stack.Count > 0)
             {
                 IEnumerator top = m_Stack.Peek();

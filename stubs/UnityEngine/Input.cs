@@ -63,7 +63,14 @@ namespace UnityEngine
         public static int width { get; private set; } = 1080;
         public static int height { get; private set; } = 1920;
         public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
-        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
+        static (int, int)? s_Pending;
+        /// <summary>As on a device, the new size takes effect from the next frame.</summary>
+        public static void SetResolution(int width, int height, bool fullscreen) { s_Pending = (width, height); }
+        internal static void ApplyResolution()
+        {
+            if (s_Pending.HasValue) (width, height) = s_Pending.Value;
+            s_Pending = null;
+        }
     }
 
     public class Camera : Behaviour
