@@ -64,6 +64,8 @@ public class MainCamera : SingletonMB<MainCamera>
 		}
 
 		m_BaseOffset.y += m_NormalOffset;
+		// The normal offset keeps the camera's height in the scene, so the previews ease back to it.
+		m_NormalOffset = m_BaseOffset.y;
 
 		m_SaveMeOffset = m_Camera.ViewportToWorldPoint(Vector3.zero).y - m_Camera.ViewportToWorldPoint(new Vector3(0, -0.4f, 0)).y;
 	}

@@ -36,6 +36,7 @@ public class NotificationView : SingletonMB<NotificationView> {
 
     private Queue<Notification> m_Notifications;
     private Notification? m_CurrentNotification;
+    private RectTransform m_LeavingTransform;
 
     private StringBuilder m_MissionText;
 	private StringBuilder m_AchievementText;
@@ -112,8 +113,9 @@ public class NotificationView : SingletonMB<NotificationView> {
         if (m_Notifications.Count == 0)
             return;
 
-        // Only one notice is on screen at a time; the rest wait in the queue.
-        if (m_CurrentNotification != null)
+        // Only one notice is on screen at a time; the rest wait in the queue, and a notice whose
+        // panel is still sliding out waits for it.
+        if (m_CurrentNotification != null || GetNotificationTransform(m_Notifications.Peek().Data) == m_LeavingTransform)
             return;
 
         m_CurrentNotification = m_Notifications.Dequeue();
@@ -205,8 +207,9 @@ public class NotificationView : SingletonMB<NotificationView> {
         yield return new WaitForSeconds(5);
 
         // The next notice is launched before this one slides out, so a different type can slide in
-        // while this one leaves; two of the same type share one panel.
+        // while this one leaves; one of the same type waits until its panel is out.
         m_CurrentNotification = null;
+        m_LeavingTransform = rectTransform;
         LaunchNextNotification();
 
         while(t > 0.0f)
@@ -221,5 +224,7 @@ public class NotificationView : SingletonMB<NotificationView> {
         }
 
         rectTransform.anchoredPosition = new Vector2(m_HiddenX, initialY);
+        m_LeavingTransform = null;
+        LaunchNextNotification();
     }
 }

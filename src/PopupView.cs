@@ -57,7 +57,7 @@ public class PopupView : SingletonMB<PopupView>
 		LocalizationManager localization = SingletonMB<LocalizationManager>.Instance;
         if (localization.shouldFallbackFont)
         {
-            Text[] texts = GetComponentsInChildren<Text>();
+            Text[] texts = GetComponentsInChildren<Text>(true);
             foreach (Text text in texts)
             {
                 localization.UpdateTextFont(text);
@@ -76,6 +76,13 @@ public class PopupView : SingletonMB<PopupView>
     /// </summary>
     public void ShowPopup(Popup popup)
     {
+		// A popup shown over another one closes that one first.
+		if (m_CurrentPopup != null)
+		{
+			m_CurrentPopup.OnClose(this);
+			DisableContents();
+		}
+
 		popup.OnSetTextFromLocalization();
 
 		// A null title or text keeps that element hidden from DisableContents.

@@ -211,7 +211,9 @@ public class JobTests1 : GameTest
         Assert.NotEmpty(first);
         Do("wait 3");
         Assert.Contains(first, Screen);
-        Do("wait 3");
+        Do("wait 1.5");
+        Assert.Contains(first, Screen);
+        Do("wait 1.5");
         string second = Regex.Match(Screen, "MissionNotificationText: MISSION COMPLETE! / (.+)").Groups[1].Value;
         Assert.NotEmpty(second);
         Assert.NotEqual(first, second);

@@ -103,6 +103,8 @@ public class JobTests2 : GameTest
             Assert.Contains("Label_Play: PLAY", Screen);
             Assert.Equal("FallbackFont", Find<Text>("Label_Play").font?.name);
             Assert.Equal("FallbackFont", Find<Text>("LevelName").font?.name);
+            Do("click StoreButton", "click PopupButton0", "click SettingsButton", "wait 1", "click CreditsButton");
+            Assert.Equal("FallbackFont", Find<Text>("PopupText").font?.name);
         }
         finally
         {
@@ -236,8 +238,10 @@ public class JobTests2 : GameTest
         Assert.Contains("[Ads] mediation test suite shown", Output.ToString());
         Do("click ShopButton", "wait 1");
         string[] start = Buttons();
-        Do("click BackButton", "wait 1", "debug UnlockSecretSkin");
+        Do("click BackButton", "wait 1", "click StoreButton", "debug UnlockSecretSkin");
         Assert.Contains("PopupText: Close to receive secret skin", Screen);
+        Assert.DoesNotContain("GEM STORE", Screen);
+        Assert.DoesNotContain("BuyGemsButton", Screen);
         Do("click PopupButton0", "wait 1");
         Assert.Contains("PopupText: You unlocked a special ball!", Screen);
         Do("click PopupButton0", "click ShopButton", "wait 1");
@@ -296,6 +300,19 @@ public class JobTests2 : GameTest
         Assert.True(ball.position.y > y + 4);
         Assert.Equal(gap, cam.position.y - ball.position.y, 2);
         Assert.Equal(menuGap, backGap, 2);
+        // A camera placed above the ball comes back to that height after the shop preview.
+        GameObject raised = new GameObject("RaisedCamera");
+        raised.transform.position = new Vector3(0, 1.5f, -10);
+        raised.AddComponent<Camera>();
+        MainCamera preview = raised.AddComponent<MainCamera>();
+        preview.m_Target = ball;
+        preview.m_OffsetCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+        Do("wait 0.1");
+        preview.ShopPreview(true);
+        Do("wait 1");
+        preview.ShopPreview(false);
+        Do("wait 1");
+        Assert.Equal(1.5f, raised.transform.position.y - ball.position.y, 2);
     }
 
     // Job 20: pooled effects go back after 1 s, the save-me offset, the tutorial hand slides, the gem count's scale tween.
