@@ -14,6 +14,8 @@ public class MovingSquareWithStatic : MovingSquare
     protected override void OnSpawned()
     {
         SpaceManager spaceManager = SpaceManager.Instance;
+        // The spawner is reused from its pool, so the moving square starts its lane again.
+        m_Time = 0f;
 
         Transform square = m_Squares[0].cachedTransform;
         Transform staticSquare = m_Squares[1].cachedTransform;

@@ -71,8 +71,8 @@ public class Phase : ISerializationCallbackReceiver
 
         if (result)
         {
-            // The integer max is exclusive, hence the +1 so maxTurns itself can be drawn; minTurns
-            // 0 would make the counter go negative in Spawn.
+            // The integer max is exclusive, hence the +1 so maxTurns itself can be drawn; a draw of
+            // 0 still spawns once.
             m_TurnCounter = Random.Range(minTurns, maxTurns + 1);
             m_State = State.Active;
         }
@@ -104,7 +104,7 @@ public class Phase : ISerializationCallbackReceiver
     {
         m_TurnCounter--;
 
-        if (m_TurnCounter == 0)
+        if (m_TurnCounter <= 0)
         {
             m_State = State.Inactive;
         }
@@ -112,11 +112,11 @@ public class Phase : ISerializationCallbackReceiver
 
     private ObstacleSpawner Spawn(int score)
     {
-        // With cooldownTurns 0 the state becomes CoolingDown with a zero counter, and
-        // UpdateCoolDown then decrements past zero.
+        // With cooldownTurns 0 the state becomes CoolingDown with a zero counter, and the next
+        // UpdateCoolDown ends it.
         m_TurnCounter--;
 
-        if (m_TurnCounter == 0)
+        if (m_TurnCounter <= 0)
         {
             m_State = State.CoolingDown;
             m_TurnCounter = cooldownTurns;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class SaveManager : SingletonMB<SaveManager>
@@ -97,7 +98,8 @@ public class SaveManager : SingletonMB<SaveManager>
 	public void UpdateLastDate()
 	{
 		DateTime now = DateTime.Now;
-		PlayerPrefs.SetString("LastSessionDate", now.ToString());
+		// Written and read in the invariant culture, so a change of the device's culture reads the same date.
+		PlayerPrefs.SetString("LastSessionDate", now.ToString(CultureInfo.InvariantCulture));
 
 		if (!PlayerPrefs.HasKey("FirstSessionTriggered"))
 		{
@@ -123,7 +125,7 @@ public class SaveManager : SingletonMB<SaveManager>
 	{
 		DateTime now = DateTime.Now;
 		string prevSession = PlayerPrefs.GetString("LastSessionDate");
-		DateTime parsedDate = DateTime.Parse(prevSession);
+		DateTime parsedDate = DateTime.Parse(prevSession, CultureInfo.InvariantCulture);
 		
 		return now.Subtract(parsedDate).Days;
 	}

@@ -261,8 +261,14 @@ public class SkinManager : SingletonMB<SkinManager>
         // Get all the locked skins
         m_CachedLockedSkins = GetGachaLockedSkins(m_CachedLockedSkins);
 
-        // First sort randomly the locked skins array
-        m_CachedLockedSkins.Sort((SkinData x, SkinData y) => { return Random.Range(-1, 2); });
+        // First shuffle the locked skins array
+        for (int i = m_CachedLockedSkins.Count - 1; i > 0; i--)
+        {
+            int j = Random.Range(0, i + 1);
+            SkinData swap = m_CachedLockedSkins[i];
+            m_CachedLockedSkins[i] = m_CachedLockedSkins[j];
+            m_CachedLockedSkins[j] = swap;
+        }
 
         // Make the roll
         RollGacha(m_CachedLockedSkins);

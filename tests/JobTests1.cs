@@ -224,7 +224,7 @@ public class JobTests1 : GameTest
     public void DailyGift_NextDayGivesTheSecondDay()
     {
         Do("quit");
-        PlayerPrefs.SetString("LastSessionDate", DateTime.Now.AddDays(-1).ToString());
+        PlayerPrefs.SetString("LastSessionDate", DateTime.Now.AddDays(-1).ToString(System.Globalization.CultureInfo.InvariantCulture));
         PlayerPrefs.Save();
         Launch();
         Do("wait 1");

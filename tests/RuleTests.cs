@@ -3,6 +3,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Heyzap;
 using UnityEngine;
@@ -19,7 +20,7 @@ public class RuleTests : GameTest
     ProgressionManager Pm { get { return ProgressionManager.Instance; } }
     SaveManager Sm { get { return SaveManager.Instance; } }
     ChallengeData[] Today { get { return Pm.GetTodayChallenges(Pm.GetTodayChallengeID()); } }
-    string Yesterday { get { return DateTime.Now.AddDays(-1).ToString(); } }
+    string Yesterday { get { return DateTime.Now.AddDays(-1).ToString(CultureInfo.InvariantCulture); } }
 
     static List<T> Live<T>() where T : Component
     {
@@ -104,6 +105,12 @@ public class RuleTests : GameTest
         }
         Assert.Equal(new[] { 2, 3, 4 }, turns.OrderBy(t => t));
         Assert.True(picked.SetEquals(p.spawners));
+        // No turn drawn and no cooldown: one spawn, then free again.
+        p.minTurns = p.maxTurns = p.cooldownTurns = 0;
+        Assert.True(p.TryPick(40));
+        Assert.Equal(Phase.State.CoolingDown, p.MoveNext(40, out ObstacleSpawner last));
+        Assert.NotNull(last);
+        Assert.Equal(Phase.State.Inactive, p.MoveNext(40, out last));
     }
 
     // Spawners: a static row has 3 blocks of 1..5 on distinct spawn points and no gem unless one is needed; overriding values come first.
@@ -200,21 +207,24 @@ public class RuleTests : GameTest
         Assert.NotSame(a, pool.GetInstance("GemPool"));
     }
 
-    // Pooling: a spawner goes back to its asset's pool once its blocks fell off the screen, and spawns anew from there.
+    // Pooling: a spawner goes back to its asset's pool once its blocks fell off the screen, and spawns anew from there,
+    // its moving block again one spacing beside the static one.
     [Fact]
     public void Pool_SpawnerIsReusedOnceItsBlocksLeftTheScreen()
     {
-        ObstacleSpawner s = ObstacleSpawner.GetInstance(Gm.m_StaticSpawner);
+        ObstacleSpawner asset = Gm.m_Phases[1].spawners[1], s = ObstacleSpawner.GetInstance(asset);
         s.Spawn();
-        Assert.True(s.Update());
+        for (int i = 0; i < 40; i++) Assert.True(s.Update());
         foreach (Square q in Live<Square>()) q.transform.position = new Vector3(0, -100, 0);
         Do("wait 0.1");
         Assert.Empty(Live<Square>());
         Assert.False(s.Update());
-        Assert.Same(s, ObstacleSpawner.GetInstance(Gm.m_StaticSpawner));
+        Assert.Same(s, ObstacleSpawner.GetInstance(asset));
         s.Spawn();
-        Assert.Equal(3, Live<Square>().Count);
         Assert.True(s.Update());
+        float[] x = Live<Square>().Select(q => q.transform.position.x).ToArray();
+        Assert.Equal(2, x.Length);
+        Assert.InRange(Math.Abs(x[0] - x[1]), 0.9f, 1.1f);
     }
 
     // Daily missions: three different challenges, the same ones after a restart the same day.
@@ -345,15 +355,30 @@ public class RuleTests : GameTest
     [Fact]
     public void DailyGift_MissedDayStartsOverAndDayFiveWraps()
     {
-        Relaunch(("LastSessionDate", DateTime.Now.AddDays(-3).ToString()), ("CurrentRewardStep", 2));
+        Relaunch(("LastSessionDate", DateTime.Now.AddDays(-3).ToString(CultureInfo.InvariantCulture)), ("CurrentRewardStep", 2));
         Assert.Equal(10, Gems);
         Assert.Equal("Day 1", GiftDay());
         Relaunch(("LastSessionDate", Yesterday), ("CurrentRewardStep", 4));
         Assert.Equal(20, Gems);
         Assert.Equal("Day 1", GiftDay());
-        Relaunch(("LastSessionDate", DateTime.Now.AddHours(-2).ToString()));
+        Relaunch(("LastSessionDate", DateTime.Now.AddHours(-2).ToString(CultureInfo.InvariantCulture)));
         Assert.Equal(20, Gems);
         Assert.DoesNotContain("DAILY GIFT", Screen);
+        // A session saved under one culture and read under another the same day gives no gift.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            Restart();
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Restart();
+            Do("wait 1");
+            Assert.Equal(20, Gems);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     // Daily gift: day 5 gives the locked secret ball instead of gems; once it is owned, day 5 gives its 50 gems.
