@@ -238,6 +238,11 @@ public class AdsManager : SingletonMB<AdsManager>
 			SoundManager.Instance.SetGlobalVolume(1);
 			FetchRewardedVideo();
 		}
+		// A video that fails to show, or is closed without a result, gives the sound back as well.
+		else if (adState.Equals("failed") || adState.Equals("hide"))
+		{
+			SoundManager.Instance.SetGlobalVolume(1);
+		}
 
 		if (rewardedVideoCallbacks != null)
 		{

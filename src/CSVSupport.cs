@@ -1,5 +1,7 @@
+using System.Text.RegularExpressions;
+
 /// <summary>
-/// Turns newlines into a literal backslash-n and back.
+/// Turns newlines into a literal backslash-n and back; a backslash is doubled so it comes back as it was.
 /// </summary>
 public static class CSVSupport
 {
@@ -8,14 +10,14 @@ public static class CSVSupport
 
     public static string Escape(string s)
     {
-        s = s.Replace("\n", "\\n");
+        s = s.Replace("\\", "\\\\").Replace("\n", "\\n");
 
         return s;
     }
 
     public static string Unescape(string s)
     {
-        s = s.Replace("\\n", "\n");
+        s = Regex.Replace(s, @"\\([\\n])", m => m.Groups[1].Value == "n" ? "\n" : "\\");
 
         return s;
     }

@@ -101,10 +101,10 @@ public class Follower : MonoBehaviour
 
 		GameObject iGO = SingletonMB<PoolManager>.Instance.GetInstance("BloodEffectPool");
 
-		// m_PosBuffer is filled here but the effect is placed at the follower's own position.
+		// The effect is placed at the follower's position, brought in front at z -0.5.
 		m_PosBuffer.Set(m_Transform.position.x, m_Transform.position.y, -0.5f);
 
-		iGO.transform.position = m_Transform.position;
+		iGO.transform.position = m_PosBuffer;
 
         // Freed before progression is counted; the calls after it use only singletons.
         SingletonMB<PoolManager>.Instance.FreeInstance("FollowerPool", gameObject);

@@ -58,9 +58,9 @@ public class MissionsView : SingletonMB<MissionsView>
 		{
 			_minutesStrings[i] = i.ToString("00");
 		}
-		// 24 h 60 m 60 s equals 25:01:00, so the result is one hour and one minute over; the hour
-		// index below removes the hour.
-		_referenceTime = new TimeSpan(24, 60, 60);
+		// 24 h 60 m equals 25:00:00, so the result is one hour over; the hour index below removes
+		// the hour.
+		_referenceTime = new TimeSpan(24, 60, 0);
 	}
 
 	[Conditional("PROGRESSION")]
@@ -160,7 +160,7 @@ public class MissionsView : SingletonMB<MissionsView>
 		if (m_ChallengeItems != null)
 		{
 			// Adding 23 mod 24 removes the extra hour and keeps the index in 0..23; at 23:59:59
-			// the difference is 01:01:01, shown as 00:01:01.
+			// the difference is 01:00:01, shown as 00:00:01.
 			string hourString = _hoursStrings[(deltaTime.Hours + 23) % 24];
 			string minutesString = _minutesStrings[deltaTime.Minutes];
 			string secondsString = _minutesStrings[deltaTime.Seconds];

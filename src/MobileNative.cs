@@ -36,6 +36,7 @@ public class MobileNative
 
         // call java method passing title message and byte array of the image
         _SharingClass.CallStatic("shareImageAndText", title, message, bytes);
+        _SharingClass.Dispose();
     }
 
 }

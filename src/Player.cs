@@ -48,6 +48,7 @@ public class Player : SingletonMB<Player>
     private MeshFilter m_MeshFilter;
 
     private SkinData m_CurrentSkin;
+    private Texture2D m_TrailRamp;
 
     private Dictionary<string, Texture2D> m_SkinTextures;
 
@@ -169,7 +170,10 @@ public class Player : SingletonMB<Player>
             {
                 // Builds a 256x2 ramp by sampling the trail gradient; point filtering keeps the
                 // samples from blending.
-                Texture2D texture = new Texture2D(256, 2, TextureFormat.ARGB32, false, false)
+                // The ramp made for an earlier trail skin is destroyed first.
+                if (m_TrailRamp != null)
+                    Destroy(m_TrailRamp);
+                Texture2D texture = m_TrailRamp = new Texture2D(256, 2, TextureFormat.ARGB32, false, false)
                 {
                     filterMode = FilterMode.Point
                 };

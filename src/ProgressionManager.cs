@@ -104,7 +104,8 @@ public class ProgressionManager : SingletonMB<ProgressionManager> {
             int level = SaveManager.Instance.GetChallengeLevel(data);
             int currentObjective = SaveManager.Instance.GetChallengeProgression(challengeIndex);
 
-            if (m_ChallengeObjectiveCount[challengeName] + currentObjective == data[level].Objective) {
+            int total = m_ChallengeObjectiveCount[challengeName] + currentObjective;
+            if (total >= data[level].Objective && total - amount < data[level].Objective) {
                 SingletonMB<NotificationView>.Instance.DisplayNotification(data, level);
             }
         }
@@ -388,7 +389,7 @@ public class ProgressionManager : SingletonMB<ProgressionManager> {
             int[] thresholds = m_AchievementResultCache[achievementName];
 
             for (int i = 0; i < thresholds.Length; i++) {
-                if (m_AchievementObjectiveCount[achievementName] == thresholds[i]) {
+                if (m_AchievementObjectiveCount[achievementName] >= thresholds[i] && m_AchievementObjectiveCount[achievementName] - amount < thresholds[i]) {
                     AchievementData data = m_AchievementDictionary[achievementName];
                     SingletonMB<NotificationView>.Instance.DisplayNotification(data, data.Levels.Length - thresholds.Length + i);
                 }
@@ -610,10 +611,18 @@ public class ProgressionManager : SingletonMB<ProgressionManager> {
 
     private void ResetChallengeProgression() {
         int todayID = GetTodayChallengeID();
+        // The day that ends: its claimed challenges level up, as at startup.
+        ChallengeData[] oldChallenges = GetTodayChallenges(m_LastIncrementID);
+        m_TodayChallengeCache = null;
         for (int i = 0; i < CHALLENGE_COUNT; i++) {
             m_IsOldChallenge[i] = false;
             bool claimed = SaveManager.Instance.GetChallengeClaimed(i) == 1;
             if (claimed) {
+                int level = SaveManager.Instance.GetChallengeLevel(oldChallenges[i]);
+                if (level < oldChallenges[i].Levels.Length - 1) {
+                    SaveManager.Instance.SetChallengeLevel(oldChallenges[i], level + 1);
+                }
+
                 SaveManager.Instance.SetChallengeProgression(i, 0);
                 SaveManager.Instance.SetChallengeClaimed(i, 0);
             }

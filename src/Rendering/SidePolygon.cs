@@ -257,6 +257,13 @@ namespace Rendering
 			}
 		}
 
+		private void OnDestroy()
+		{
+			Polygons.Remove(this);
+			if (GameManager.Instance != null)
+				GameManager.Instance.onGameModeChanged -= OnGameModeChanged;
+		}
+
 		private void OnGameModeChanged(GameMode _GameMode)
 		{
 			m_IsGameOver = (_GameMode == GameMode.HIGHSCORES) ? true : false;
