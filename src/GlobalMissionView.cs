@@ -34,7 +34,7 @@ public class GlobalMissionView : MonoBehaviour
         {
             UIUtils.SetBulletFill(m_Fill, 0, m_InitialOffset, 2);
             m_StringBuilder.Length = 0;
-            m_StringBuilder.Append("0/").Append(3);
+            m_StringBuilder.Append("0/").Append(ProgressionManager.CHALLENGE_COUNT);
             m_Text.text = m_StringBuilder.ToString();
 
             m_RewardText.text = SingletonMB<ProgressionManager>.Instance.GetTomorrowGlobalReward().ToString();
@@ -47,7 +47,7 @@ public class GlobalMissionView : MonoBehaviour
         ChallengeData[] challenges = SingletonMB<ProgressionManager>.Instance.GetTodayChallenges(currentChallenge);
 
         // Assumes exactly three challenges per day; GetTodayChallenges must return at least three.
-        for (int i = 0; i < 3; ++i)
+        for (int i = 0; i < ProgressionManager.CHALLENGE_COUNT; ++i)
         {
             ChallengeData challenge = challenges[i];
             int id = SingletonMB<ProgressionManager>.Instance.GetChallengeIndex(challenge);
@@ -59,7 +59,7 @@ public class GlobalMissionView : MonoBehaviour
         }
 
 
-        if (progressCount == 3)
+        if (progressCount == ProgressionManager.CHALLENGE_COUNT)
         {
             Vector2 offsetMax = m_Fill.offsetMax;
             // A full bar is set with a fixed right offset of 2 rather than through SetBulletFill.
@@ -72,10 +72,10 @@ public class GlobalMissionView : MonoBehaviour
         else
         {
             // For example, 2 of 3 claimed gives about 0.667.
-            float value = progressCount / 3f;
+            float value = (float)progressCount / ProgressionManager.CHALLENGE_COUNT;
             UIUtils.SetBulletFill(m_Fill, value, m_InitialOffset, 2);
             m_StringBuilder.Length = 0;
-            m_StringBuilder.Append(progressCount).Append("/").Append(3);
+            m_StringBuilder.Append(progressCount).Append("/").Append(ProgressionManager.CHALLENGE_COUNT);
             m_Text.text = m_StringBuilder.ToString();
             m_RewardBackground.color = Color.black;
         }

@@ -41,8 +41,8 @@ public class MissionsView : SingletonMB<MissionsView>
 	[Conditional("PROGRESSION")]
 	private void AwakeInternal()
 	{
-		m_ChallengeItems = new ChallengeView[3];
-		for (int i = 0; i < 3; i++) {
+		m_ChallengeItems = new ChallengeView[ProgressionManager.CHALLENGE_COUNT];
+		for (int i = 0; i < ProgressionManager.CHALLENGE_COUNT; i++) {
 			m_ChallengeItems[i] = Instantiate(ChallengeItemPrefab, ChallengeHolder.transform).GetComponent<ChallengeView>();
 		}
 		m_GlobalMission = GetComponentInChildren<GlobalMissionView>();
@@ -70,7 +70,7 @@ public class MissionsView : SingletonMB<MissionsView>
 		// Score is applied before the views read challenge state so they show current progress.
 		SingletonMB<ProgressionManager>.Instance.ApplyChallengeScore();
 
-		for (int i = 0; i < 3; i++) {
+		for (int i = 0; i < ProgressionManager.CHALLENGE_COUNT; i++) {
 			m_ChallengeItems[i].Init(todayChallenges[i], false);
 		}
 
@@ -100,7 +100,7 @@ public class MissionsView : SingletonMB<MissionsView>
 
 		ChallengeData[] todayChallenges = manager.GetTodayChallenges(manager.GetTodayChallengeID());
 
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < ProgressionManager.CHALLENGE_COUNT; i++)
 		{
 			int index = manager.GetChallengeIndex(todayChallenges[i]);
 			m_ChallengeItems[i].CheckClaim(todayChallenges[i], index, true);
