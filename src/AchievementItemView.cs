@@ -83,7 +83,7 @@ public class AchievementItemView : MonoBehaviour {
 
         if ( SingletonMB<ProgressionManager>.Instance.IsAchievementClaimed(m_Achievement, m_Level) ) {
             m_RewardHolder.SetActive(false);
-            m_FillImage.color = new Color(0.3f, 0.3f, 0.3f, 1f); ;
+            m_FillImage.color = new Color(0.3f, 0.3f, 0.3f, 1f);
             m_ObjectiveText.color = new Color(0.5f, 0.5f, 0.5f, 1f);
             m_CompletionText.color = new Color(0.5f, 0.5f, 0.5f, 1f);
             // For a claimed row the counter is stretched symmetrically by the initial max offset,

@@ -10,15 +10,11 @@ public static class CSVSupport
 
     public static string Escape(string s)
     {
-        s = s.Replace("\\", "\\\\").Replace("\n", "\\n");
-
-        return s;
+        return s.Replace("\\", "\\\\").Replace("\n", "\\n");
     }
 
     public static string Unescape(string s)
     {
-        s = Regex.Replace(s, @"\\([\\n])", m => m.Groups[1].Value == "n" ? "\n" : "\\");
-
-        return s;
+        return Regex.Replace(s, @"\\([\\n])", m => m.Groups[1].Value == "n" ? "\n" : "\\");
     }
 }

@@ -39,7 +39,7 @@ public class ChallengeView : MonoBehaviour
         m_SkipButtonComponent = m_SkipButton.GetComponentInChildren<Button>();
         // The timer root is taken as the grandparent of the Hours text, so it depends on that
         // prefab hierarchy.
-        m_TimerObject = (Hours.transform.parent.parent).gameObject;
+        m_TimerObject = Hours.transform.parent.parent.gameObject;
         // The fill's starting right offset, stored as the baseline for SetBulletFill.
         m_InitialOffset = m_Fill.offsetMax.x;
     }

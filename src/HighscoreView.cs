@@ -254,7 +254,6 @@ public class HighscoreView : SingletonMB<HighscoreView>
     public void LaunchGatcha()
     {
         SkinManager sm = SingletonMB<SkinManager>.Instance;
-        GameManager cm = SingletonMB<GameManager>.Instance;
 
         // Hides the gacha button when this roll takes the last locked skin, or when the balance
         // left afterwards cannot pay for another roll; the rate button is offered instead.

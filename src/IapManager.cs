@@ -87,8 +87,7 @@ public class IapManager : SingletonMB<IapManager>, IStoreListener
 
         // Create a builder, first passing in a suite of Unity provided stores.
 
-        ConfigurationBuilder builder;
-        builder = ConfigurationBuilder.Instance(
+        ConfigurationBuilder builder = ConfigurationBuilder.Instance(
                     StandardPurchasingModule.Instance());
 
         // Add products

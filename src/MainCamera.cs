@@ -54,7 +54,7 @@ public class MainCamera : SingletonMB<MainCamera>
 		m_ShopPreviewOffset = m_Camera.ViewportToWorldPoint(Vector3.zero).y - m_Camera.ViewportToWorldPoint(new Vector3(0, 0.35f, 0)).y;
 
 		// Screens taller than 2:1 get the camera raised and the extra vertical shift turned on.
-		if ((float)Screen.height / (float)Screen.width > 2.0f)
+		if ((float)Screen.height / Screen.width > 2.0f)
 		{
 			m_NormalOffset = 2.0f;
 			m_offsetToggle = 1f;

@@ -235,17 +235,16 @@ public class ProgressionManager : SingletonMB<ProgressionManager> {
             if (!m_IsOldChallenge[i])
                 continue;
 
-            int seed = GetRandom( Mathf.Abs( currentDayID + 5000 * i - SaveManager.Instance.GetChallengeGenerationOffset(i) ) );
+            int random = GetRandom( Mathf.Abs( currentDayID + 5000 * i - SaveManager.Instance.GetChallengeGenerationOffset(i) ) );
 
-            int result = seed % m_Challenges.Length;
-            Generation[i] = result;
+            Generation[i] = random % m_Challenges.Length;
         }
 
         for (int i = 0; i < CHALLENGE_COUNT; i++) {
             while(Generation[i] < 0) { // try new seed if we already have generated the exact same mission type
-                int newSeed = GetRandom( Mathf.Abs( currentDayID + 5000 * i - SaveManager.Instance.GetChallengeGenerationOffset(i) ) );
+                int random = GetRandom( Mathf.Abs( currentDayID + 5000 * i - SaveManager.Instance.GetChallengeGenerationOffset(i) ) );
 
-                int result = newSeed % m_Challenges.Length;
+                int result = random % m_Challenges.Length;
                 if ( Array.IndexOf(Generation, result) < 0 ) {
                     Generation[i] = result;
                 }
@@ -397,8 +396,6 @@ public class ProgressionManager : SingletonMB<ProgressionManager> {
         }
         else {
             AchievementData data = m_AchievementDictionary[achievementName];
-            int minObjective = data[data.Levels.Length - 1].Objective;
-
             int progression = SaveManager.Instance.GetAchievementProgression(data);
             int updatedProgression = progression + amount;
             SaveManager.Instance.SetAchievementProgression(data, updatedProgression);
@@ -598,8 +595,6 @@ public class ProgressionManager : SingletonMB<ProgressionManager> {
     public void ApplyAchievementScore() {
         for (int i = 0; i < m_Achievements.Length; i++) {
             var data = m_Achievements[i];
-            int minObjective = data[data.Levels.Length - 1].Objective;
-
             int progression = SaveManager.Instance.GetAchievementProgression(data);
             int newProgression = progression + m_AchievementObjectiveCount[data.name];
 
@@ -643,7 +638,7 @@ public class ProgressionManager : SingletonMB<ProgressionManager> {
 
     private int GetRandom(int seed) {
         Vector2 V = new Vector2(23.140692f, 2.6651442f);
-        Vector2 I = new Vector2((float)seed, -seed);
+        Vector2 I = new Vector2(seed, -seed);
         float a = Mathf.Cos(Vector2.Dot(I, V));
         float b = 12345.679f;
         return Mathf.Abs(Mathf.RoundToInt(a * b));

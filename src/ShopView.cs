@@ -66,14 +66,14 @@ public class ShopView : SingletonMB<ShopView>
     private void InitSkins()
     {
         m_Skins = new List<SkinView>();
-        SkinData[] allSkins = SkinManager.Instance.gachaSkinDatas.ToArray();
+        SkinData[] gachaSkins = SkinManager.Instance.gachaSkinDatas.ToArray();
         SkinDataComparer comparer = new SkinDataComparer();
         // Sorting before instantiation sets the order of views inside each rarity container.
-        System.Array.Sort(allSkins, comparer);
+        System.Array.Sort(gachaSkins, comparer);
 
-        for (int i = 0; i < allSkins.Length; i++)
+        for (int i = 0; i < gachaSkins.Length; i++)
         {
-            SkinData data = allSkins[i];
+            SkinData data = gachaSkins[i];
             RectTransform container = null;
             // Rarities other than Common, Rare and Epic leave container null, so the view is
             // created without a parent.
@@ -283,10 +283,8 @@ public class ShopView : SingletonMB<ShopView>
 
     void RefreshOutline(SkinView _SkinView)
     {
-        RectTransform rectTransfom = _SkinView.GetComponent<RectTransform>();
-
         // The outline is reparented onto the selected view and centred on it.
-        m_Outline.SetParent(rectTransfom);
+        m_Outline.SetParent(_SkinView.GetComponent<RectTransform>());
         m_Outline.localPosition = Vector3.zero;
     }
 

@@ -34,7 +34,7 @@ public class SoundManager : SingletonMB<SoundManager>
         m_BaseEfxVolume = m_EfxSource.volume;
         m_BaseMusicVolume = m_MusicSource.volume;
         // Any nonzero stored value counts as muted; a missing key on first launch means unmuted.
-        m_Muted = (PlayerPrefs.GetInt(MUTED_KEY, 0) == 0 ? false : true);
+        m_Muted = PlayerPrefs.GetInt(MUTED_KEY, 0) != 0;
         UpdatedMuteSettings();
 	}
 

@@ -167,8 +167,8 @@ namespace Rendering
 				// Even points pair with the next point and odd points with the previous one, so 0
 				// pairs with 1 and 39 with 38; the wrap below is only reached if POINT_COUNT is
 				// odd.
-				int vector = (i % 2 == 0) ? 1 : -1;
-				var pairIndex = i + vector;
+				int pairOffset = (i % 2 == 0) ? 1 : -1;
+				var pairIndex = i + pairOffset;
 				pairIndex = (pairIndex >= POINT_COUNT) ? pairIndex - POINT_COUNT : pairIndex;
 				// A rung collapses to a zero-length segment unless both points of its pair are
 				// falling.
@@ -182,11 +182,10 @@ namespace Rendering
 					m_SideLines[i].SetPositions(new[]
 					{
 						new Vector3(transform.position.x + SideOffset, pairPos.y, transform.position.z),
-						m_Points[i].Position + transform.position + new Vector3(0, -0 , 0)
+						m_Points[i].Position + transform.position
 					});
 				}
 			}
-			var positions = GetPositions();
 			m_LineRenderer.SetPositions(GetPositions());
 
 			m_Timer += deltaTime;
@@ -266,7 +265,7 @@ namespace Rendering
 
 		private void OnGameModeChanged(GameMode _GameMode)
 		{
-			m_IsGameOver = (_GameMode == GameMode.HIGHSCORES) ? true : false;
+			m_IsGameOver = _GameMode == GameMode.HIGHSCORES;
 		}
 	}
 
