@@ -49,26 +49,26 @@ public class AchievementView : SingletonMB<AchievementView>
         m_CompletedItems = new List<AchievementItemView>();
 
         // Builds every achievement's levels breadth-first, so all level-0 items come before any
-        // level-1 item. depth counts achievements with no entry at this level, and the loop ends
+        // level-1 item. finishedCount counts achievements with no entry at this level, and the loop ends
         // once it reaches datas.Count; with an empty list the body never runs.
-        for (int level = 0, depth = 0; depth < datas.Count; level++)
+        for (int level = 0, finishedCount = 0; finishedCount < datas.Count; level++)
         {
-            depth = 0;
+            finishedCount = 0;
             for (int i = 0; i < datas.Count; i++)
             {
                 AchievementData data = datas[i];
                 if (level >= data.Levels.Length)
                 {
-                    depth++;
+                    finishedCount++;
                     continue;
                 }
 
                 // Claimed levels go under the completed tab, everything else under in progress.
-                bool isJustCompleted = SingletonMB<ProgressionManager>.Instance.IsAchievementClaimed(data, level);
-                Transform transform = isJustCompleted ? CompletedTransform : ContentTransform;
-                AchievementItemView item = Object.Instantiate(AchievementPrefab, transform);
+                bool isClaimed = SingletonMB<ProgressionManager>.Instance.IsAchievementClaimed(data, level);
+                Transform parent = isClaimed ? CompletedTransform : ContentTransform;
+                AchievementItemView item = Object.Instantiate(AchievementPrefab, parent);
                 item.Init(data, level);
-                if(isJustCompleted)
+                if(isClaimed)
                 {
                     m_CompletedItems.Add(item);
                 }

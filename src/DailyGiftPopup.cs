@@ -35,7 +35,7 @@ public class DailyGiftPopup : Popup
         var lockCount = skinMgr.GetSecretLockedSkinCount();
         // True when any secret skin is still locked; only then does the last day offer a secret
         // ball instead of gems.
-        bool secretLockCompleted = (lockCount > 0);
+        bool hasLockedSecretSkin = (lockCount > 0);
         int lastDay = m_Blocks.Length;
 
         // Instanciate Blocks
@@ -46,24 +46,24 @@ public class DailyGiftPopup : Popup
             dgBlock.transform.SetSiblingIndex(siblingIndex + i);
 
             // Days are 1-based: reward index 0 is day 1, so with 7 rewards the last day is 7.
-            int currentDay = i + 1;
-            bool isCurrentDay = (m_CurrentDay == currentDay);
+            int day = i + 1;
+            bool isCurrentDay = (m_CurrentDay == day);
             if (isCurrentDay)
             {
                 m_RewardAmount = dailyGiftRewards[i];
             }
 
             // Today and later days show as upcoming; earlier days show as already claimed.
-            if (currentDay >= m_CurrentDay)
-                dgBlock.SetDay(currentDay, dailyGiftRewards[i],
-                    isCurrentDay, (secretLockCompleted && currentDay == lastDay));
+            if (day >= m_CurrentDay)
+                dgBlock.SetDay(day, dailyGiftRewards[i],
+                    isCurrentDay, (hasLockedSecretSkin && day == lastDay));
             else
-                dgBlock.SetClaimedDay(currentDay, dailyGiftRewards[i]);
+                dgBlock.SetClaimedDay(day, dailyGiftRewards[i]);
         }
 
         // The secret ball replaces the gem reward only on the last day and only while a secret
         // skin is left to unlock.
-        m_IsSecretBall = secretLockCompleted && (m_CurrentDay == lastDay);
+        m_IsSecretBall = hasLockedSecretSkin && (m_CurrentDay == lastDay);
     }
 
     public override void OnButtonPressed(int index)

@@ -82,9 +82,9 @@ public class GachaPopup : Popup
             // match the skin being unlocked.
             for (int i = 0; i < m_NbSteps; i++)
             {
-                int step = (m_BaseIndex + i) % m_ElligibleSkins.Count;
+                int skinIndex = (m_BaseIndex + i) % m_ElligibleSkins.Count;
 
-                var selectedSkin = m_ElligibleSkins[step];
+                var selectedSkin = m_ElligibleSkins[skinIndex];
                 popupView.textureImage.texture = selectedSkin.Texture;
 
                 // Ticks slow down over the roll, e.g. with min 0.05, max 0.5 and 10 steps, step 5

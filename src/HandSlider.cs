@@ -29,14 +29,14 @@ public class HandSlider : MonoBehaviour
         if (time < m_AnimDuration)
         {
             m_PosBuffer = m_Transform.anchoredPosition;
-            float num = (time / m_AnimDuration);
+            float t = time / m_AnimDuration;
             if (m_AnimDirection)
             {
-                m_PosBuffer.x = Mathf.Lerp(m_MinMaxX.x, m_MinMaxX.y, m_AnimCurve.Evaluate(num));
+                m_PosBuffer.x = Mathf.Lerp(m_MinMaxX.x, m_MinMaxX.y, m_AnimCurve.Evaluate(t));
             }
             else
             {
-                m_PosBuffer.x = Mathf.Lerp(m_MinMaxX.y, m_MinMaxX.x, m_AnimCurve.Evaluate(num));
+                m_PosBuffer.x = Mathf.Lerp(m_MinMaxX.y, m_MinMaxX.x, m_AnimCurve.Evaluate(t));
             }
             m_Transform.anchoredPosition = m_PosBuffer;
         }

@@ -177,8 +177,8 @@ public class NotificationView : SingletonMB<NotificationView> {
     private IEnumerator ShowNotification(Notification notification)
     {
         // Slide animation.
-        const float time = 0.6f;  // = Anim duration in seconds
-        const float inv_time = 1.0f / time;
+        const float duration = 0.6f;
+        const float invDuration = 1.0f / duration;
 
         float t = 0.0f;
 
@@ -195,7 +195,7 @@ public class NotificationView : SingletonMB<NotificationView> {
 
             rectTransform.anchoredPosition = position;
             // Scaled delta time: a zero time scale freezes the slide.
-            t += Time.deltaTime * inv_time;
+            t += Time.deltaTime * invDuration;
             yield return null;
         }
 
@@ -219,7 +219,7 @@ public class NotificationView : SingletonMB<NotificationView> {
             position.y = initialY;
 
             rectTransform.anchoredPosition = position;
-            t -= Time.deltaTime * inv_time;
+            t -= Time.deltaTime * invDuration;
             yield return null;
         }
 

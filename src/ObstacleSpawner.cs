@@ -35,7 +35,7 @@ public class ObstacleSpawner : ScriptableObject
     /// <summary>
     /// Per-instance buffer of free spawn point indices, kept between spawns to avoid allocating.
     /// </summary>
-    private List<int> s_IndicesBuffer;
+    private List<int> m_IndicesBuffer;
 
     public int prefabId { get; private set; }
 
@@ -53,18 +53,18 @@ public class ObstacleSpawner : ScriptableObject
         List<Transform> spawnPoints = SpaceManager.Instance.m_SquareSpawnPoints;
 
         // Create the indices buffer if needed
-        if (s_IndicesBuffer == null)
+        if (m_IndicesBuffer == null)
         {
-            s_IndicesBuffer = new List<int>(spawnPoints.Count);
+            m_IndicesBuffer = new List<int>(spawnPoints.Count);
         }
 
-        s_IndicesBuffer.Clear();
+        m_IndicesBuffer.Clear();
         m_PooledSquareCount = 0;
 
         // Fill the buffer with every spawn point index
         for(int i = 0; i < spawnPoints.Count; i++)
         {
-            s_IndicesBuffer.Add(i);
+            m_IndicesBuffer.Add(i);
         }
 
         // Create the array of squares if it is not done already
@@ -77,8 +77,8 @@ public class ObstacleSpawner : ScriptableObject
         // Setup squares
         for (int i = 0; i < m_SquareCount; i++)
         {
-            int indexInList = Random.Range(0, s_IndicesBuffer.Count);
-            int index = s_IndicesBuffer[indexInList];
+            int indexInList = Random.Range(0, m_IndicesBuffer.Count);
+            int index = m_IndicesBuffer[indexInList];
 
             // Overriding values go to the first squares in order; the rest pass -1 so the square
             // uses its index instead.
@@ -92,14 +92,14 @@ public class ObstacleSpawner : ScriptableObject
             }
 
             // Remove the index used from the indices buffer
-            s_IndicesBuffer.RemoveAt(indexInList);
+            m_IndicesBuffer.RemoveAt(indexInList);
         }
 
         // Gem spawn if available
         if (m_SpawnGemIfAvailable && GameManager.Instance.gemNeeded)
         {
-            int indexInList = Random.Range(0, s_IndicesBuffer.Count);
-            int index = s_IndicesBuffer[indexInList];
+            int indexInList = Random.Range(0, m_IndicesBuffer.Count);
+            int index = m_IndicesBuffer[indexInList];
 
             m_Gem = PopGem(spawnPoints[index].position);
         }
@@ -189,8 +189,7 @@ public class ObstacleSpawner : ScriptableObject
         // By default every square gets a centred collider at the static size.
         Vector2 colliderSize;
         colliderSize.y = colliderSize.x = GameManager.Instance.m_StaticSquareColliderSize;
-        Vector2 colliderOffset;
-        colliderOffset.y = colliderOffset.x = 0;
+        Vector2 colliderOffset = Vector2.zero;
         SetColliderSize(colliderSize, colliderOffset);
     }
 

@@ -21,14 +21,14 @@ public class Paparazzi : MonoBehaviour
 
         for (int i = 0; i < lines.Length; i++)
         {
-            var line = lines[i].Split(',');
+            var cells = lines[i].Split(',');
 
             int res;
             // A line that fails to parse leaves zeros in its row, and zero rows are skipped when
             // capturing.
-            if (!int.TryParse(line[0], out res)) continue;
+            if (!int.TryParse(cells[0], out res)) continue;
             _resolutions[i, 0] = res;
-            if (line.Length < 2 || !int.TryParse(line[1], out res)) continue;
+            if (cells.Length < 2 || !int.TryParse(cells[1], out res)) continue;
             _resolutions[i, 1] = res;
         }
     }

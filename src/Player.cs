@@ -6,7 +6,7 @@ using System.Collections.Generic;
 #pragma warning disable 0414
 public class Player : SingletonMB<Player>
 {
-	internal static bool isInvinsible = false;
+	internal static bool isInvincible = false;
 
 	private const string c_SkinSave = "CurrentSkin";
 
@@ -181,7 +181,7 @@ public class Player : SingletonMB<Player>
                 for (int i = 0; i < 256; i++)
                 {
                     // Samples 0/256 to 255/256, so the gradient's very end is never read.
-                    Color color = _Data.TrailColor.Evaluate(((float)i) / 256f);
+                    Color color = _Data.TrailColor.Evaluate(i / 256f);
 
                     for (int j = 0; j < 2; j++)
                     {
@@ -218,7 +218,7 @@ public class Player : SingletonMB<Player>
 
                 for (int i = 0; i < 256; i++)
                 {
-                    Color color = _Data.TrailColor.Evaluate(((float)i) / 256f);
+                    Color color = _Data.TrailColor.Evaluate(i / 256f);
 
                     for (int j = 0; j < 2; j++)
                     {
@@ -348,8 +348,8 @@ public class Player : SingletonMB<Player>
     public void Kill()
     {
         // Guards against a second collision in the same run starting the death sequence again.
-        // The invisible cheat keeps the ball alive.
-        if(m_IsDead || isInvinsible)
+        // The invincibility cheat keeps the ball alive.
+        if(m_IsDead || isInvincible)
             return;
 
         m_TickTimer = 0;

@@ -72,8 +72,8 @@ public class SROptions
     [System.ComponentModel.CategoryAttribute("Cheat")]
     public bool isInvisible
     {
-        get { return Player.isInvinsible; }
-        set { Player.isInvinsible = value; }
+        get { return Player.isInvincible; }
+        set { Player.isInvincible = value; }
     }
 
     [System.ComponentModel.CategoryAttribute("Cheat")]

@@ -75,7 +75,7 @@ public class SaveManager : SingletonMB<SaveManager>
         List<SkinData> gachaList    = SkinManager.Instance.gachaSkinDatas;
         List<SkinData> secretList   = SkinManager.Instance.secretSkinDatas;
         List<SkinData> socialList   = SkinManager.Instance.socialSkinDatas;
-        List<SkinData> animatedList = SkinManager.Instance.levelSkinDatas;
+        List<SkinData> levelList = SkinManager.Instance.levelSkinDatas;
 
         for (int i = 0; i < gachaList.Count; i++)
         {
@@ -89,9 +89,9 @@ public class SaveManager : SingletonMB<SaveManager>
         {
             UnlockSkin(socialList[i].Name);
         }
-        for (int i = 0; i < animatedList.Count; i++)
+        for (int i = 0; i < levelList.Count; i++)
         {
-            UnlockSkin(animatedList[i].Name);
+            UnlockSkin(levelList[i].Name);
         }
     }
 

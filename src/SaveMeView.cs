@@ -12,7 +12,7 @@ public class SaveMeView : SingletonMB<SaveMeView>
 
     bool m_IsGrowing;
     float m_BaseGrowHeight;
-    float m_Time;
+    float m_StartTime;
     Vector2 m_SizeBuffer;
 
     void Awake()
@@ -26,7 +26,7 @@ public class SaveMeView : SingletonMB<SaveMeView>
         m_IsGrowing = true;
 
         // Unscaled time, so the countdown keeps running while the game is paused.
-        m_Time = Time.unscaledTime;
+        m_StartTime = Time.unscaledTime;
         m_SizeBuffer = m_GrowImage.sizeDelta;
     }
 
@@ -34,7 +34,7 @@ public class SaveMeView : SingletonMB<SaveMeView>
     {
         if (m_IsGrowing)
         {
-            float timeFromInit = Time.unscaledTime - m_Time;
+            float timeFromInit = Time.unscaledTime - m_StartTime;
 
             if (timeFromInit < c_GrowDuration)
             {

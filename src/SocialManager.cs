@@ -68,8 +68,8 @@ public class SocialManager : SingletonMB<SocialManager>
 
     public void ReportScore(long score)
     {
-        string rewardId = "YOUR_LEADERBOARD_ID";
-        Social.ReportScore(score, rewardId, OnScoreReported);
+        string leaderboardId = "YOUR_LEADERBOARD_ID";
+        Social.ReportScore(score, leaderboardId, OnScoreReported);
     }
 
     private void OnScoreReported(bool result)
